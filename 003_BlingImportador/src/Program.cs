@@ -16,7 +16,7 @@ using BlingImportador.Models;
 using BlingImportador.Services.ArquivoSaida;
 using BlingImportador.Services.EntidadeService;
 using BlingImportador.Services.EntidadeService.Cache;
-using Cyreren.Helpers;
+using Salescope.Helpers;
 using Serilog;
 using Serilog.Events;
 using Serilog.Filters;
@@ -50,7 +50,7 @@ internal class Program
             Tokens tokens = await AuthService.RefreshToken(preferencias.AccessToken, preferencias.RefreshToken);
             SalvarTokens(preferencias, tokens);
             // Each period reassigns these maps, so the CSV receives what the last successful call
-            // of each import returned. nfsMap stays empty unless the sale type is NotaFiscal.
+            // of each import returned. nfsMap stays empty unless the sale type is PedidoENota.
             Dictionary<double, FormaPagamento> formasPagamentoMap = [];
             Dictionary<double, Situacao> situacoesMap = [];
             Dictionary<double, Cliente> clientesMap = [];
@@ -94,7 +94,7 @@ internal class Program
                         // 1.2 / 4 = 0.3.
                         progress.Report((i + 0.2) / totalDateRanges);
 
-                        if (preferencias.TipoImportacaoVenda == eTipoImportacaoVenda.NotaFiscal)
+                        if (preferencias.TipoImportacaoVenda == eTipoImportacaoVenda.PedidoENota)
                         {
                             nfsMap = await ImportNFs(inicio, fim);
                             progress.Report((i + 0.4) / totalDateRanges);
@@ -148,11 +148,11 @@ internal class Program
             // The maps are passed together with the branch, sale type, weight type and chosen sale
             // statuses taken from the preferences.
             await arquivoSaida.CriaArquivoCSV(
-                filePath: preferencias.ArquivoCSV,
-                filial: preferencias.Filial,
-                tipoVenda: preferencias.TipoImportacaoVenda,
+                caminhoArquivo: preferencias.ArquivoCSV,
+                nomeFilial: preferencias.Filial,
+                tipoImportacaoVenda: preferencias.TipoImportacaoVenda,
                 tipoPeso: preferencias.TipoPeso,
-                situacoes: preferencias.SituacoesAdicionais,
+                situacoesSelecionadas: preferencias.SituacoesAdicionais,
                 dados: dados);
 
             Log.Information($"\nImportação finalizada, arquivo gerado com sucesso em {preferencias.ArquivoCSV}");
@@ -207,7 +207,7 @@ internal class Program
                     if (tokens is null)
                         throw new Exception("Token não encontrado");
 
-                    var situacoes = await new SituacaoRepository(tokens.AccessToken, Log.Logger).GetAll(eTipoModuloSituacao.Vendas);
+                    var situacoes = await new SituacaoRepository(tokens.AccessToken, Log.Logger).GetAll(eTipoModuloSituacao.Venda);
                     return situacoes.ToDictionary(s => s.ID);
                 }
                 catch (Exception ex)

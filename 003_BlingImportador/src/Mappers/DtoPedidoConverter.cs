@@ -8,6 +8,7 @@ using BlingImportador.DTOs.Pedido;
 using BlingImportador.Models;
 using System;
 using Parcela = BlingImportador.DTOs.Pedido.Parcela;
+using PedidoItem = BlingImportador.Models.PedidoItem;
 
 namespace BlingImportador.Mappers
 {

@@ -114,9 +114,9 @@ namespace BlingImportador.Services
                     ? null
                     : _vendedores[pedido.VendedorID.Value];
 
-                // Example: with an import type other than NotaFiscal and NotaID set, the code is
-                // ""; with NotaID null, or with NotaFiscal, it is pedido.Numero.
-                var codigoPedido = _tipoImportacaoVenda != eTipoImportacaoVenda.NotaFiscal && pedido.NotaID != null
+                // Example: with an import type other than PedidoENota and NotaID set, the code is
+                // ""; with NotaID null, or with PedidoENota, it is pedido.Numero.
+                var codigoPedido = _tipoImportacaoVenda != eTipoImportacaoVenda.PedidoENota && pedido.NotaID != null
                         ? ""
                         : pedido.Numero.ToString();
                 // Status depends only on whether a note is linked: no NotaID gives "Pedido em
@@ -124,7 +124,7 @@ namespace BlingImportador.Services
                 var situacao = pedido.NotaID == null
                         ? "Pedido em aberto"
                         : "Nota emitida";
-                var data = _tipoImportacaoVenda != eTipoImportacaoVenda.NotaFiscal && pedido.NotaID != null
+                var data = _tipoImportacaoVenda != eTipoImportacaoVenda.PedidoENota && pedido.NotaID != null
                         ? pedido.Emissao
                         : pedido.Emissao;
                 var cliEnderecoCompleto = EnderecoParaString(cliente);

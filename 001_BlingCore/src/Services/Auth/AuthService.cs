@@ -3,7 +3,7 @@ using System.Net;
 using System.Text;
 using System.Text.Json;
 using static Bling.Core.Config.Params;
-using static Cyreren.Helpers.ApiHelpers;
+using static Salescope.Helpers.ApiHelpers;
 
 namespace Bling.Core.Services.Auth
 {

@@ -6,6 +6,8 @@
  * mirrors an element that wraps a single child.
  */
 using System.Xml.Serialization;
+using EnderecoEntrega = BlingImportador.DTOs.Pedido.Etiqueta;
+using Volume = BlingImportador.DTOs.Pedido.Volume;
 
 namespace BlingImportador.DTOs.old
 {

@@ -3,7 +3,6 @@ using BlingImportador.Helpers;
 using BlingImportador.Models;
 using Bling.Core.Models;
 using Bling.Core;
-using BlingImportador.Services.Vendedor;
 using Salescope.Helpers;
 using System.Text;
 using static System.Net.Mime.MediaTypeNames;
@@ -51,7 +50,7 @@ namespace BlingImportador.Services.ArquivoSaida
                     continue;
                 }
                 NF nF = null;
-                if (tipoImportacaoVenda == eTipoImportacaoVenda.NOTA && pedido.NotaID.HasValue)
+                if (tipoImportacaoVenda == eTipoImportacaoVenda.PedidoENota && pedido.NotaID.HasValue)
                     dados.NFs.TryGetValue(pedido.NotaID.Value, out nF);
                 string pedidoNumero = nF != null ? $"{nF.Numero}-{nF.Serie}" : pedido.Numero.ToString();
                 Cliente cliente = null;
@@ -163,9 +162,9 @@ namespace BlingImportador.Services.ArquivoSaida
             return tipoPeso switch
             {
                 //KG LIQUIDO
-                eTipoPeso.KGLIQUIDO => produto.PesoLiquido,
+                eTipoPeso.Liquido => produto.PesoLiquido,
                 //KG BRUTO
-                eTipoPeso.KGBRUTO => produto.PesoBruto,
+                eTipoPeso.Bruto => produto.PesoBruto,
                 _ => throw new NotImplementedException("Tipo de peso não implementado"),
             };
         }

@@ -5,6 +5,7 @@
  * failure is logged and rethrown.
  */
 using BlingImportador.Config;
+using BlingImportador.DTOs;
 using BlingImportador.DTOs.FormaDePagamento;
 using BlingImportador.Helpers;
 using BlingImportador.Mappers;

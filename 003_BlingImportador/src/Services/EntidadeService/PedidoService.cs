@@ -16,18 +16,6 @@ using BlingImportador.Services.EntidadeService.Cache;
 namespace BlingImportador.Services.EntidadeService;
 
 /// <summary>
-/// Options for an order import. Inicio and Fim become the change-date window of every PedidoApi
-/// page request.
-/// </summary>
-public struct GetAllPedidosOptions {
-    public string ApiKey { get; set; }
-    public string UrlBase { get; set; }
-    public PedidoCache PedidoCache { get; set; }
-    public DateTime Inicio { get; set; }
-    public DateTime Fim { get; set; }
-}
-
-/// <summary>
 /// Obtem os pedidos
 /// </summary>
 public class PedidoService : EntidadeService<Pedido, PedidoResumidoItemResponse, PedidoCompletoItemResponse> {

@@ -1,0 +1,8 @@
+namespace BlingImportador.Models
+{
+    public enum eStatusProduto
+    {
+        Ativo,
+        Inativo
+    }
+}

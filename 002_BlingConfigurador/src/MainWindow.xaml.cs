@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Bling.Core;
@@ -36,7 +37,7 @@ public partial class MainWindow : Window, INotifyPropertyChanged
     /// <summary>
     /// Earliest date offered by the picker: 1 January of ANO_MINIMO.
     /// </summary>
-    public DateTime DataInicialPermitida = new(ANO_MINIMO, 1, 1);
+    public DateTime DataInicialPermitida { get; } = new(ANO_MINIMO, 1, 1);
 
     public string SituacoesDescricao { get; private set; } = string.Empty;
 
@@ -80,7 +81,7 @@ public partial class MainWindow : Window, INotifyPropertyChanged
         _situacoesSelecionadas = pref.SituacoesAdicionais;
         SituacoesDescricao = GetSituacoesDescricao(_situacoesSelecionadas);
 
-        ImportarNotas = pref.TipoImportacaoVenda == eTipoImportacaoVenda.Notas;
+        ImportarNotas = pref.TipoImportacaoVenda == eTipoImportacaoVenda.PedidoENota;
     }
 
     async Task AtualizaToken()
@@ -139,7 +140,7 @@ public partial class MainWindow : Window, INotifyPropertyChanged
             ArquivoCSV = ArquivoSaida,
             DataInicial = DataInicial,
             SituacoesAdicionais = _situacoesSelecionadas,
-            TipoImportacaoVenda = ImportarNotas ? eTipoImportacaoVenda.Notas : eTipoImportacaoVenda.Nfe
+            TipoImportacaoVenda = ImportarNotas ? eTipoImportacaoVenda.PedidoENota : eTipoImportacaoVenda.ApenasPedido
         };
 
         pref.Salvar();

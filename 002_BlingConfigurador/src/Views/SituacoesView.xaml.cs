@@ -53,7 +53,7 @@ public partial class SituacoesView : Window, INotifyPropertyChanged
         Carregando = true;
 
         var repository = new SituacaoRepository(_apiKey, null);
-        var situacoes = await repository.GetAll();
+        var situacoes = await repository.GetAll(eTipoModuloSituacao.Venda);
 
         // The whole list is replaced. Statuses whose ID was in the initial selection start out
         // checked.

@@ -35,7 +35,7 @@ internal class Program
         {
             Log.Debug("[Importador]: Iniciando importação...");
 
-            string urlBase = "https://bling.com.br/Api/v3/";
+            string urlBase = Bling.Core.Config.Params.API_URL_BASE;
 
             Preferencias preferencias = Preferencias.GetPreferencias();
             // On a failed check the configurator has already been launched, so Main only returns;

@@ -13,7 +13,7 @@ namespace Bling.Core.Services.Auth
     /// </summary>
     public static class AuthService
     {
-        const string URL_BASE = "https://www.bling.com.br/Api/v3/";
+        static string URL_BASE => API_URL_BASE;
         const string URL_AUTHORIZATION = "oauth/authorize?response_type=code&client_id=[cliente_id]&state=[temporary_code]";
         const string URL_CALLBACK_AUTH = "http://localhost:46593/";
         const string URL_GET_TOKEN = "oauth/token";

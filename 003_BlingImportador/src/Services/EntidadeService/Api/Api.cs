@@ -147,7 +147,7 @@ public abstract class Api<EntidadeResumidaDataItem, EntidadeCompletaDataItem>
         // one second before the next attempt or the final throw.
         while (tentativas < 5) {
             try {
-                var json = await ApiHelpers.GetJsonResponse(GetOneUrl(id), new HttpClientOptions {UrlBase = "https://bling.com.br/Api/v3/", Token = ApiKey});
+                var json = await ApiHelpers.GetJsonResponse(GetOneUrl(id), new HttpClientOptions {UrlBase = Bling.Core.Config.Params.API_URL_BASE, Token = ApiKey});
                 var src = JsonSerializer.Deserialize<ApiResponse<EntidadeCompletaDataItem>>(json);
                 // Success needs a deserialized body with no error and non-null data. Anything else
                 // is logged with the API error and thrown into the catch below.

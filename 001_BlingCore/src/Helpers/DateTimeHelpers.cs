@@ -11,7 +11,9 @@ public static class DateTimeHelpers
         DateTime inicioPeriodo = inicio;
         while (inicioPeriodo < fim)
         {
-            DateTime fimPeriodo = inicioPeriodo.AddMonths(1) < fim ? inicioPeriodo.AddMonths(1) : fim;
+            DateTime fimPeriodo = inicioPeriodo.AddMonths(1);
+            if (fimPeriodo > fim)
+                fimPeriodo = fim;
             yield return (inicioPeriodo, fimPeriodo);
             inicioPeriodo = fimPeriodo;
         }

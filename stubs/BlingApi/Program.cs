@@ -3,7 +3,7 @@
  * reached from here. It serves only the routes the project calls, computed from the JSON data file
  * given as --dados, and signs in with a plain OAuth stand-in (codes and tokens are random and live
  * in memory). Start it on loopback only:
- *   dotnet run --project stubs/BlingApi -- --dados stubs/BlingApi/dados-exemplo.json --urls http://127.0.0.1:5099
+ *   dotnet run --project stubs/BlingApi -- --dados "$PWD/stubs/BlingApi/dados-exemplo.json" --urls http://127.0.0.1:5099
  * and point the project at it with BLING_API_URL=http://127.0.0.1:5099/Api/v3/.
  */
 using System.Globalization;

@@ -182,7 +182,7 @@ namespace Bling.Core.Services.Auth
         /// </summary>
         internal static async Task<Tokens> RefreshTokenHttp(string refreshToken)
         {
-            var http = Api;
+            using var http = Api;
             http.DefaultRequestHeaders.Add("Authorization", $"Basic {CLIENT_BASE64}");
 
             StringContent stringContent = new("grant_type=refresh_token&refresh_token=" + refreshToken, Encoding.UTF8, "application/x-www-form-urlencoded");

@@ -239,6 +239,7 @@ public partial class MainWindow : Window, INotifyPropertyChanged
         // Writes the new tokens straight into the stored preferences, before the company lookup.
         SalvarTokens(tokens);
         Token = tokens.AccessToken;
+        _refreshToken = tokens.RefreshToken;
 
         await AtualizaNomeEmpresa(Token);
     }

@@ -79,7 +79,8 @@ internal class Program
             for (int i = 0; i < totalDateRanges; i++)
             {
                 importedSuccessfully = false;
-                // Repeats the current period until it completes or the failure count reaches five.
+                // Repeats the current period until it completes; the fifth failure in a row is
+                // rethrown, so no CSV is written from an incomplete import.
                 while (!importedSuccessfully && dateRangeTryCount < 5)
                 {
                     try
@@ -121,7 +122,7 @@ internal class Program
                     }
                     catch (Exception ex)
                     {
-                        if (dateRangeTryCount > 5)
+                        if (dateRangeTryCount >= 4)
                             throw;
 
                         // Any exception from the five imports, including a duplicate ID in

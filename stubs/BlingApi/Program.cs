@@ -1,8 +1,8 @@
 /*
  * Stand-in for the Bling ERP API v3, for runs and tests on this machine: the real server can't be
  * reached from here. It serves only the routes the project calls, computed from the JSON data file
- * given as --dados, and signs in with a plain OAuth stand-in (codes and tokens are random and live
- * in memory). Start it on loopback only:
+ * given as --dados (any other route answers the API's JSON 404), and signs in with a plain OAuth
+ * stand-in (codes and tokens are random and live in memory). Start it on loopback only:
  *   dotnet run --project stubs/BlingApi -- --dados "$PWD/stubs/BlingApi/dados-exemplo.json" --urls http://127.0.0.1:5099
  * and point the project at it with BLING_API_URL=http://127.0.0.1:5099/Api/v3/.
  */
@@ -123,5 +123,6 @@ MapLista("vendedores", "dataAlteracao");
 MapLista("produtos", "dataAlteracao");
 MapLista("nfe", "dataEmissao");
 MapLista("pedidos/vendas", "dataAlteracao");
+app.MapFallback(() => Erro(404, "RESOURCE_NOT_FOUND", "Recurso não encontrado"));
 
 app.Run();

@@ -97,4 +97,18 @@ public class ImportacaoTests
         Assert.Equal("Mercado do cache", cafe[9]);
         Assert.Equal("Café Torrado 500g - CAF500", cafe[8]);
     }
+
+    [Fact]
+    public async Task CacheIlegivel_PeriodoFalhaCincoVezes_NaoEscreveCsvNemAvancaData()
+    {
+        using var pasta = new PastaTemporaria();
+        EscrevePreferencias(eTipoImportacaoVenda.ApenasPedido);
+        Directory.CreateDirectory("cache/cliente-11222333000144");
+        File.WriteAllText("cache/cliente-11222333000144/clientes.json", "[{\"ID\": 2001, \"Nome\": \"Merc");
+
+        await ExecutaImportador();
+
+        Assert.False(File.Exists("vendas.csv"));
+        Assert.Equal(Hoje(20), Preferencias.GetPreferencias().DataInicial);
+    }
 }

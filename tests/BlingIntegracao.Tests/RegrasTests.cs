@@ -1,13 +1,17 @@
 /*
  * The importer's rules: order conversion, CSV lines, API paging and errors, the cache.
  */
+using System.Globalization;
 using System.Text;
 using Bling.Core;
 using Bling.Core.Config;
 using Bling.Core.Models;
 using BlingImportador.DTOs.Pedido;
+using BlingImportador.Helpers;
 using BlingImportador.Mappers;
 using BlingImportador.Models;
+using BlingImportador.Repositories.old;
+using BlingImportador.Services;
 using BlingImportador.Services.ArquivoSaida;
 using BlingImportador.Services.EntidadeService;
 using BlingImportador.Services.EntidadeService.Api;
@@ -124,7 +128,7 @@ public class ArquivoSaidaTests
 
         Assert.Equal(["1", "2", "3"], linhas.Select(l => l[0]));
         Assert.Equal(["12345678", "0001", "Pessoa Jurídica", "Boleto"], [linhas[0][18], linhas[0][19], linhas[0][28], linhas[0][27]]);
-        Assert.Equal(["12345678", "", "Pessoa Física", "Múltiplas formas de pagamento"], [linhas[1][18], linhas[1][19], linhas[1][28], linhas[1][27]]);
+        Assert.Equal(["12345678909", "", "Pessoa Física", "Múltiplas formas de pagamento"], [linhas[1][18], linhas[1][19], linhas[1][28], linhas[1][27]]);
         Assert.Equal(["cod55", "", "Indefinido", "Pix"], [linhas[2][18], linhas[2][19], linhas[2][28], linhas[2][27]]);
         Assert.Equal("6", linhas[0][16]);
     }
@@ -133,6 +137,42 @@ public class ArquivoSaidaTests
     public async Task CriaArquivoCSV_PesoLiquido_UsaOPesoLiquidoDoProduto()
     {
         Assert.Equal("4", (await GeraCsv(eTipoPeso.Liquido))[0][16]);
+    }
+}
+
+#pragma warning disable CS0612 // the obsolete generator and repository
+public class ArquivoSaidaGeneratorOldTests
+{
+    [Fact]
+    public void CriarArquivoCSV_SemLinhaEmBranco_CpfInteiro_NumerosComVirgula_EPulaSituacaoInvalida()
+    {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        string arquivo = Path.Combine(Directory.CreateTempSubdirectory().FullName, "saida.csv");
+        Pedido Pedido(double numero, double situacao) => new()
+        {
+            ID = numero, Numero = numero, SituacaoID = situacao, ClienteID = 11,
+            Itens = [new BlingImportador.Models.PedidoItem { ProdutoID = 100, Quantidade = 1, ValorTotal = 10, Rentabilidade = 1.5m, Frete = 12.5m }]
+        };
+        var gerador = new ArquivoSaidaGeneratorOld(Logger.None,
+            new() { [100] = new Produto { ID = 100, Nome = "Café" } },
+            new() { [11] = new Cliente { ID = 11, Cnpj = "123.456.789-09", Telefone = "1111", Celular = null! } },
+            [], eTipoImportacaoVenda.ApenasPedido);
+
+        gerador.CriarArquivoCSV("Matriz", arquivo, [Pedido(1, 9), Pedido(2, 5), Pedido(3, 6)]);
+
+        var linhas = File.ReadAllLines(arquivo, Encoding.Latin1).Select(l => l.Split(';')).ToList();
+        Assert.Equal(["1", "3"], linhas.Select(l => l[0]));
+        Assert.Equal(["1,5", "12345678909", "1111", "12,50"], [linhas[0][11], linhas[0][15], linhas[0][19], linhas[0][21]]);
+    }
+}
+
+public class StringExtensionsTests
+{
+    [Fact]
+    public void GetDouble_LeOPontoComoDecimalEmQualquerCultura()
+    {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Assert.Equal((1.5, 1.5m, 1.5f), ("1.5".GetDouble(), "1.5".GetDecimal(), "1.5".GetFloat()));
     }
 }
 
@@ -183,6 +223,16 @@ public class ApiTests(StandIn standIn)
     {
         var erro = await Assert.ThrowsAsync<Exception>(() => new FormaPagamentoService().GetAllFromApi("token-invalido", Params.API_URL_BASE));
         Assert.Equal("API Key inválida", erro.Message);
+        // Any other error status (here the JSON 404 of an unknown route) fails too.
+        await Assert.ThrowsAsync<HttpRequestException>(() => new FormaPagamentoService().GetAllFromApi(standIn.Tokens.AccessToken, Params.API_URL_BASE + "rota-inexistente/"));
+    }
+
+    [Fact]
+    public async Task PedidoRepositoryOld_StatusDeErroPersistente_DesisteNaQuintaTentativa()
+    {
+        var busca = Task.Run(() => new PedidoRepositoryOld(Params.API_URL_BASE, "chave-invalida").GetAll(DateTime.Today, []));
+        var erro = await Assert.ThrowsAsync<Exception>(() => busca.WaitAsync(TimeSpan.FromSeconds(60)));
+        Assert.StartsWith("Não foi possível acessar a API de pedidos", erro.Message);
     }
 }
 

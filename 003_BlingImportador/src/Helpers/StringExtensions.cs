@@ -1,6 +1,8 @@
 /*
  * String helpers for trimming, character removal and numeric parsing of API text.
  */
+using System.Globalization;
+
 namespace BlingImportador.Helpers
 {
     public static class StringExtensions
@@ -31,28 +33,28 @@ namespace BlingImportador.Helpers
             return cleanString;
         }
         /// <summary>
-        /// Blank input gives 0. Otherwise "." is swapped for "," and the value is parsed with the
-        /// current culture, so "1.5" reads as 1.5 only where the comma is the decimal separator.
+        /// Blank input gives 0. Otherwise "." is swapped for "," and the value is parsed as pt-BR,
+        /// where the comma is the decimal separator, so "1.5" reads as 1.5 on any machine.
         /// GetDecimal and GetFloat follow the same rule.
         /// </summary>
         public static double GetDouble(this string value)
         {
             if (string.IsNullOrWhiteSpace(value)) return 0;
 
-            return Double.Parse(value.Replace('.', ','));
+            return Double.Parse(value.Replace('.', ','), CultureInfo.GetCultureInfo("pt-BR"));
         }
         public static decimal GetDecimal(this string value)
         {
             if (string.IsNullOrWhiteSpace(value)) return decimal.Zero;
 
-            return Decimal.Parse(value.Replace('.', ','));
+            return Decimal.Parse(value.Replace('.', ','), CultureInfo.GetCultureInfo("pt-BR"));
         }
 
         public static float GetFloat(this string value)
         {
             if (string.IsNullOrWhiteSpace(value)) return 0;
 
-            return float.Parse(value.Replace('.', ','));
+            return float.Parse(value.Replace('.', ','), CultureInfo.GetCultureInfo("pt-BR"));
         }
     }
 }

@@ -136,7 +136,7 @@ namespace BlingImportador.Services
                 var tipoCliente = GetTipoClienteFromCnpj(cliente);
                 // Phone and mobile are joined with "; ", and Ajusta later turns that separator
                 // into a comma, so "1111; 2222" is written as "1111, 2222".
-                var contato = string.Join("; ", new string[] { cliente.Telefone, cliente.Celular }.Where(x => !string.IsNullOrWhiteSpace(x.Trim())));
+                var contato = string.Join("; ", new string[] { cliente.Telefone, cliente.Celular }.Where(x => !string.IsNullOrWhiteSpace(x)));
                 var formaPagamento = GetFormaPagamento(pedido.FormasDePagamentoID);
 
                 StringBuilder csvBuilder = new StringBuilder();
@@ -162,17 +162,17 @@ namespace BlingImportador.Services
                             Ajusta(itemNomeEProduto, 50),
                             Ajusta(cliente.Nome, 50),//CLIENTE: Nome de Representação do cliente.
                             item.ValorTotal.ToString("0.##", cultureInfoBrasil),//VALOR TOTAL
-                            item.Rentabilidade.ToString("0.##"),//RENTAB.: Coluna oculta.
+                            item.Rentabilidade.ToString("0.##", cultureInfoBrasil),//RENTAB.: Coluna oculta.
                             item.Quantidade.ToString("0.##", cultureInfoBrasil),//QTDE
                             "", //FATOR: Coluna oculta.
                             item.Volume.ToString("0.####", cultureInfoBrasil), //VOLS: Coluna oculta.
-                            cnpjcpf.Left(8),//CNPJ_CPF: CNPJ ou CPF.
+                            cnpjcpf,//CNPJ_CPF: CNPJ ou CPF.
                             cnpjcpf_ext.Left(4),//CNPJ_CPF_EXT: CNPJ/CPF Extensão.
                             Ajusta(cliEnderecoCompleto, 150),//ENDEREÇO: Endereço completo do cliente.
                             Ajusta(cliente.CEP, 9),
                             Ajusta(contato, 100),//CONTACTOS: Telefone e / ou Celular.
                             Ajusta(cliente.Email, 100),//EMAIL: Coluna oculta.
-                            item.Frete.ToString("0,00"),//FRETE: Coluna oculta.
+                            item.Frete.ToString("0.00", cultureInfoBrasil),//FRETE: Coluna oculta.
                             Ajusta(pedido.Transportadora, 50),//TRANSPORTADORA: Descrição da Transportadora. Livre ou nula.
                             Ajusta(pedido.TipoFrete, 50),//TIPO_FRETE: Livre ou nula.
                             Ajusta(formaPagamento, 50),//COND_PAG: Descrição da condição de pagamento. Se vazio, ela será preenchida de acordo com a descrição passada na coluna fatura.
@@ -184,7 +184,8 @@ namespace BlingImportador.Services
                     csvBuilder.AppendLine(registroCsv);
                 }
 
-                return csvBuilder.ToString();
+                // WriteAllLines ends each block with its own newline, so the last one is dropped here.
+                return csvBuilder.ToString().TrimEnd('\r', '\n');
             }
             catch (Exception ex)
             {
@@ -211,7 +212,7 @@ namespace BlingImportador.Services
                     "10", //Venda agenciada
                 };
 
-                return true;
+                return situacoesInvalidas.Contains(pedido.SituacaoID?.ToString());
             }
 
             string GetFormaPagamento(double[] formasDePagamentoIDs)

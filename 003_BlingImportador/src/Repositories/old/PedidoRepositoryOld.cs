@@ -141,10 +141,11 @@ public class PedidoRepositoryOld
 
             // A page reporting erros lies past the last page, so end drops below it, and a page
             // with orders becomes the new lower bound. A non-OK status changes neither bound, so
-            // the same page is requested again. If no page has orders, the search ends at 0 and
-            // GetAll fetches nothing.
+            // the same page is requested again, up to five times in a row. If no page has orders,
+            // the search ends at 0 and GetAll fetches nothing.
             while (start != end)
             {
+                var limitesAnteriores = (start, end);
                 using var client = new HttpClient();
                 var url = GetUrl(m, situacoesPedidos, dataInicial, DateTime.Today);
                 var response = client.GetAsync(url);
@@ -163,7 +164,9 @@ public class PedidoRepositoryOld
 
                     m = (int)Math.Ceiling(Convert.ToDouble(end - (end - start) / 2));
                 }
-                tentativas += 1;
+                tentativas = (start, end) == limitesAnteriores ? tentativas + 1 : 0;
+                if (tentativas >= 5)
+                    throw new Exception("Não foi possível acessar a API de pedidos da Bling. Por favor, tente executar a importação novamente.");
             }
 
             Log.Debug($"[Retorna total de páginas]: {m} páginas encontradas");

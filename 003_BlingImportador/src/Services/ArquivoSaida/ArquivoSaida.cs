@@ -130,7 +130,7 @@ namespace BlingImportador.Services.ArquivoSaida
                         , linhaArquivo.Quantidade.ToString("0.##")
                         , linhaArquivo.Quilos.ToString("0.####")
                         , linhaArquivo.Metros.ToString("0.####")
-                        , linhaArquivo.CnpjInicio.Left(8)
+                        , linhaArquivo.CnpjInicio
                         , linhaArquivo.CnpjFim.Left(4)
                         , Ajusta(linhaArquivo.Endereco, 150)
                         , Ajusta(linhaArquivo.CEP, 9)

@@ -1,8 +1,8 @@
 /*
  * Downloads all payment methods from the ERP API page by page and converts each summary item into
  * a FormaPagamento. Requests are spaced at least 383 ms apart, and paging stops at the first page
- * that comes back null or empty. An unauthorized reply stops the import with an exception, and any
- * failure is logged and rethrown.
+ * that comes back null or empty. An unauthorized reply, or any other error status, stops the import
+ * with an exception, and any failure is logged and rethrown.
  */
 using BlingImportador.Config;
 using BlingImportador.DTOs;
@@ -55,6 +55,7 @@ namespace BlingImportador.Services.EntidadeService
                     // import through the catch below.
                     if (httpResponse.StatusCode == HttpStatusCode.Unauthorized)
                         throw new Exception("API Key inválida");
+                    httpResponse.EnsureSuccessStatusCode();
 
                     var json = await httpResponse.Content.ReadAsStringAsync();
 

@@ -20,12 +20,12 @@ namespace Bling.Core.Services.Auth
         const string URL_REFRESH_TOKEN = "oauth/token";
         const string URL_VALIDATE = "empresas/me/dados-basicos";
         const string CLIENT_ID = "YOUR_CLIENT_ID";
-        const string CLIENT_SECRETE = "YOUR_CLIENT_SECRET";
+        const string CLIENT_SECRET = "YOUR_CLIENT_SECRET";
         /// <summary>
         /// Basic client credential: base64 of "id:secret", joined by a single colon and rebuilt on
         /// each read.
         /// </summary>
-        static string CLIENT_BASE64 => Convert.ToBase64String(Encoding.UTF8.GetBytes($"{CLIENT_ID}:{CLIENT_SECRETE}"));
+        static string CLIENT_BASE64 => Convert.ToBase64String(Encoding.UTF8.GetBytes($"{CLIENT_ID}:{CLIENT_SECRET}"));
         /// <summary>
         /// Each read returns a new client with the base address set, so headers added to one client
         /// never reach another.
@@ -67,11 +67,11 @@ namespace Bling.Core.Services.Auth
         internal static async Task<string> GetAuthorizationCode()
         {
             // A random GUID is sent as the OAuth state. The callback must return it unchanged.
-            string cl = Guid.NewGuid().ToString();
+            string state = Guid.NewGuid().ToString();
 
-            StartAuthorizationBrowser(cl);
+            StartAuthorizationBrowser(state);
 
-            return await AwaitAuthorizationCode(cl);
+            return await AwaitAuthorizationCode(state);
         }
 
         internal static void StartAuthorizationBrowser(string temporaryCode)
@@ -101,7 +101,7 @@ namespace Bling.Core.Services.Auth
             if (context.Request.QueryString.Get("state") != state)
                 throw new Exception("State inválido");
 
-            var codeResponde = context.Request.QueryString.Get("code");
+            var code = context.Request.QueryString.Get("code");
 
             Console.WriteLine("Código de autorização recebido.");
 
@@ -116,7 +116,7 @@ namespace Bling.Core.Services.Auth
             listener.Stop();
 
             // The code may be absent. Null then makes AuthorizeApplication throw.
-            return codeResponde!;
+            return code!;
         }
 
         internal static async Task<Tokens> GetToken(string authorizationCode)

@@ -40,7 +40,7 @@ internal class Program
             Preferencias preferencias = Preferencias.GetPreferencias();
             // On a failed check the configurator has already been launched, so Main only returns;
             // the finally block still flushes the log.
-            if (!ValidationHelpers(preferencias))
+            if (!ValidaPreferencias(preferencias))
                 return;
 
             Log.Information("\n" + preferencias.NomeEmpresa + "\n");
@@ -350,7 +350,7 @@ internal class Program
     /// an initial date whose year is at or before the cutoff. Each failure prints a message, waits
     /// for a key, starts ConfigurarIntegracao.exe and returns false.
     /// </summary>
-    internal static bool ValidationHelpers(Preferencias preferencias)
+    internal static bool ValidaPreferencias(Preferencias preferencias)
     {
         if (string.IsNullOrEmpty(preferencias.Filial) ||
             string.IsNullOrEmpty(preferencias.AccessToken) ||

@@ -99,7 +99,7 @@ namespace BlingImportador.DTOs.Produto
         public Imagens? imagens { get; set; }
     }
 
-    public class Categoria2
+    public class LinhaProduto
     {
         public double id { get; set; }
     }
@@ -178,10 +178,10 @@ namespace BlingImportador.DTOs.Produto
         public Tributacao? tributacao { get; set; }
         public Midia? midia { get; set; }
         /// <summary>
-        /// Uses Categoria2, which has the same single id as Categoria but is a separate type, so a
+        /// Uses LinhaProduto, which has the same single id as Categoria but is a separate type, so a
         /// value of one cannot be assigned to the other.
         /// </summary>
-        public Categoria2? linhaProduto { get; set; }
+        public LinhaProduto? linhaProduto { get; set; }
         public Estrutura? estrutura { get; set; }
         /// <summary>
         /// Both lists start empty; a response without these keys yields zero custom fields and zero

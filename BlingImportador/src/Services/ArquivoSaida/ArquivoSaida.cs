@@ -49,10 +49,10 @@ namespace BlingImportador.Services.ArquivoSaida
                     Serilog.Log.Debug($"Pedido {pedido.Numero} não incluído, pois não está em uma situação selecionada");
                     continue;
                 }
-                NF nF = null;
+                NF nf = null;
                 if (tipoImportacaoVenda == eTipoImportacaoVenda.PedidoENota && pedido.NotaID.HasValue)
-                    dados.NFs.TryGetValue(pedido.NotaID.Value, out nF);
-                string pedidoNumero = nF != null ? $"{nF.Numero}-{nF.Serie}" : pedido.Numero.ToString();
+                    dados.NFs.TryGetValue(pedido.NotaID.Value, out nf);
+                string pedidoNumero = nf != null ? $"{nf.Numero}-{nf.Serie}" : pedido.Numero.ToString();
                 Cliente cliente = null;
                 dados.Clientes.TryGetValue(pedido.ClienteID, out cliente);
                 (string first, string second) = GetPartesCNPJ(cliente);
@@ -64,7 +64,7 @@ namespace BlingImportador.Services.ArquivoSaida
                 var situacao = pedido.SituacaoID != null ? dados.Situacoes[pedido.SituacaoID.Value].Nome : "Indefinida";
                 string telefone = GetTelefone(cliente);
                 string tipoPagamento = GetFormaDePagamento(pedido.FormasDePagamentoID);
-                DateTime? emissao = nF is null ? pedido.Emissao : nF.Emissao;
+                DateTime? emissao = nf is null ? pedido.Emissao : nf.Emissao;
                 if (!emissao.HasValue)
                 {
                     _log.Warning($"Pedido {pedidoNumero} não possui data de emissão");

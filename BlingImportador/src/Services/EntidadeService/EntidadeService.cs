@@ -19,7 +19,7 @@ namespace BlingImportador.Services.EntidadeService
     where ItemResponseResumido : IApiResponseDataItem
     where ItemResponseCompleto : IApiResponseDataItem
     {
-        #region [ Abstra ]
+        #region [ Abstratos ]
         /// <summary>
         /// Singular and plural names plus grammatical gender only shape log wording such as "1
         /// cliente encontrado" or "5 notas fiscais encontradas".
@@ -34,7 +34,7 @@ namespace BlingImportador.Services.EntidadeService
         protected abstract Cache.Cache<Entidade,ItemResponseCompleto> GetStorage(string cnpjEmpresa);
         protected abstract Api.Api<ItemResponseResumido,ItemResponseCompleto> GetApi();
         #endregion
-        #region [ Publi ]
+        #region [ Públicos ]
         /// <summary>
         /// The cache is read before the API is called. When both sources hold the same ID, the API
         /// version wins, because cached items are added only if their ID is not already in the
@@ -69,7 +69,7 @@ namespace BlingImportador.Services.EntidadeService
             }
         }
         #endregion
-        #region [ Metho ]
+        #region [ Métodos ]
         private async Task<List<Entidade>> GetEntidadesCacheLocal(Cache.Cache<Entidade,ItemResponseCompleto> storage)
         {
             Log.Debug("[Retornar " + NomeEntidadePlural + " do cache]: Iniciando...");

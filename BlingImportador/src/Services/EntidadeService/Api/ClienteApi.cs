@@ -26,7 +26,7 @@ public class ClienteApi : Api<ClienteResumidoItemResponse, ClienteCompletoItemRe
     /// GetAllUrl replaces the page placeholder. The date filter is appended after it with '&amp;',
     /// which relies on this query string already starting with '?'.
     /// </summary>
-    private const string URL_PRODUTO =
+    private const string URL_CLIENTE =
         "contatos?pagina=[pagina]";
 
     /// <summary>
@@ -79,7 +79,7 @@ public class ClienteApi : Api<ClienteResumidoItemResponse, ClienteCompletoItemRe
     /// </summary>
     /// <param name="pagina">Página a ser consultada</param>
     public override string GetAllUrl(int pagina) {
-        var url = _urlBase + URL_PRODUTO;
+        var url = _urlBase + URL_CLIENTE;
         url = url.Replace("[pagina]", pagina.ToString());
         // Without a start date, the filter opens at DateTime.MinValue.
         var inicio = _dataInicial ?? DateTime.MinValue;

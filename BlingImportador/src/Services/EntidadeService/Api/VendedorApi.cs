@@ -25,7 +25,7 @@ public class VendedorApi : Api<VendedorResumidoItemResponse, VendedorCompletoIte
     /// GetAllUrl replaces the page placeholder, and the date filter follows with '&amp;' because
     /// the '?' is already here.
     /// </summary>
-    private const string URL_PRODUTO =
+    private const string URL_VENDEDOR =
         "vendedores?pagina=[pagina]";
 
     /// <summary>
@@ -78,7 +78,7 @@ public class VendedorApi : Api<VendedorResumidoItemResponse, VendedorCompletoIte
     /// </summary>
     /// <param name="pagina">Página a ser consultada</param>
     public override string GetAllUrl(int pagina) {
-        var url = _urlBase + URL_PRODUTO;
+        var url = _urlBase + URL_VENDEDOR;
         url = url.Replace("[pagina]", pagina.ToString());
         // A missing start date sets the lower bound to DateTime.MinValue.
         var inicio = _dataInicial ?? DateTime.MinValue;

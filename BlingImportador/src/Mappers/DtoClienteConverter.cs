@@ -9,10 +9,8 @@ namespace BlingImportador.Mappers
 {
     public class DtoClienteConverter : IDTOToModelConverter<ClienteCompletoItemResponse, Cliente>
     {
-        public Cliente Convert(ClienteCompletoItemResponse dto)
+        public Cliente Convert(ClienteCompletoItemResponse cliente)
         {
-            var cliente = dto;
-
             // Each address field falls back to an empty string when endereco or geral is missing,
             // which keeps the model's non-null defaults. Nome, email, phones, document and
             // situacao are copied without a fallback.

@@ -9,22 +9,20 @@ namespace BlingImportador.Mappers
 {
     public class DtoNFConverter : IDTOToModelConverter<NFCompletoItemResponse, NF>
     {
-        public NF Convert(NFCompletoItemResponse dto)
+        public NF Convert(NFCompletoItemResponse notaFiscal)
         {
-            NFCompletoItemResponse NotaFiscal = dto;
-
             // A null record is rejected here, before any field is read.
-            if (NotaFiscal == null)
+            if (notaFiscal == null)
                 throw new ArgumentNullException("NF sem informações");
 
             // dataEmissao must match "yyyy-MM-dd HH:mm:ss" exactly, and any other shape throws
             // FormatException. Situacao is not mapped and stays 0.
             return new NF
             {
-                ID = NotaFiscal.id,
-                Emissao = DateTime.ParseExact(NotaFiscal.dataEmissao, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
-                Numero = NotaFiscal.numero,
-                Serie = NotaFiscal.serie
+                ID = notaFiscal.id,
+                Emissao = DateTime.ParseExact(notaFiscal.dataEmissao, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                Numero = notaFiscal.numero,
+                Serie = notaFiscal.serie
             };
         }
     }

@@ -14,10 +14,8 @@ namespace BlingImportador.Mappers
 {
     public class DtoPedidoConverter : IDTOToModelConverter<PedidoCompletoItemResponse, Pedido>
     {
-        public Pedido Convert(PedidoCompletoItemResponse dto)
+        public Pedido Convert(PedidoCompletoItemResponse pedido)
         {
-            PedidoCompletoItemResponse pedido = dto;
-
             if (pedido == null)
             {
                 throw new ArgumentNullException("Pedido sem informações");
@@ -98,11 +96,7 @@ namespace BlingImportador.Mappers
             if (dto.parcelas is null || dto.parcelas.Count == 0) return [];
 
             return dto.parcelas
-                .Select(parcela =>
-                {
-                    var id = parcela.formaPagamento?.id ?? 0;
-                    return id;
-                })
+                .Select(parcela => parcela.formaPagamento?.id ?? 0)
                 .Where(x => x != 0)
                 .Distinct()
                 .ToArray();

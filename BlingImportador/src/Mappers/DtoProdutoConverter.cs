@@ -11,10 +11,8 @@ namespace BlingImportador.Mappers
     {
         public Produto Convert(ProdutoCompletoItemResponse dto)
         {
-            ProdutoCompletoItemResponse produto = dto;
-
             // A null record is rejected before any field is read.
-            if (produto == null)
+            if (dto == null)
                 throw new ArgumentNullException("Produto sem informações");
 
             return new Produto

@@ -145,9 +145,7 @@ namespace BlingImportador.Services.ArquivoSaida
                         , linhaArquivo.Desconto.ToString("0.##")
                         , linhaArquivo.Comissao.ToString("0.##")
                         ]);
-                    string linha2 = linha.Replace("\n", " ");
-
-                    stringBuilder.AppendLine(linha2);
+                    stringBuilder.AppendLine(linha.Replace("\n", " "));
                 }
             }
             await File.WriteAllTextAsync(caminhoArquivo, stringBuilder.ToString(), Params.Encoding);

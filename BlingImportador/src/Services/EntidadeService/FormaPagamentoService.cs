@@ -82,11 +82,9 @@ namespace BlingImportador.Services.EntidadeService
                     horaUltimaRequisicao = DateTime.Now;
                 }
 
-                var resultados = entidades.ToList();
+                Log.Debug($"[Importando formas de pagamento]: {entidades.Count} pedidos encontrados");
 
-                Log.Debug($"[Importando formas de pagamento]: {resultados.Count} pedidos encontrados");
-
-                return resultados;
+                return entidades;
             }
             catch (Exception ex)
             {

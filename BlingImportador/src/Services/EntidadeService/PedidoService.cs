@@ -61,8 +61,7 @@ public class PedidoService : EntidadeService<Pedido, PedidoResumidoItemResponse,
     protected override Api<PedidoResumidoItemResponse, PedidoCompletoItemResponse> GetApi() {
         // A new PedidoApi is built on every call from the stored options, so each caller gets its
         // own instance.
-        var api = new PedidoApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
-        return api;
+        return new PedidoApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
     }
 
     /// <summary>

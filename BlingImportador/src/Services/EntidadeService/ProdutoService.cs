@@ -93,8 +93,7 @@ public class ProdutoService : EntidadeService<Produto, ProdutoResumidoItemRespon
     protected override Api<ProdutoResumidoItemResponse, ProdutoCompletoItemResponse> GetApi() {
         // Built anew on every call from the stored options. ProdutoApi widens Fim by one day when
         // it forms the page URLs.
-        var api = new ProdutoApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
-        return api;
+        return new ProdutoApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
     }
 
     /// <summary>

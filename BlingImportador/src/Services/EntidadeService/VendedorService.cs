@@ -98,8 +98,7 @@ public class VendedorService : EntidadeService<Vendedor, VendedorResumidoItemRes
     protected override Api<VendedorResumidoItemResponse, VendedorCompletoItemResponse> GetApi() {
         // Each call creates a separate VendedorApi. That API sends the window's dates with a
         // midnight time appended.
-        var api = new VendedorApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
-        return api;
+        return new VendedorApi(_options.ApiKey, _options.UrlBase, _options.Inicio, _options.Fim);
     }
 
     /// <summary>

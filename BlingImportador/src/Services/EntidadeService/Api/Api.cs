@@ -96,7 +96,7 @@ public abstract class Api<EntidadeResumidaDataItem, EntidadeCompletaDataItem>
                     tentativaAtual = 0;
                 }
                 catch (Exception error) {
-                    Serilog.Log.Error(error, $"[Importando {DescricaoEntidadePlural.ToLower()}]: Erro. Tentativa {tentativaAtual} de {5}.");
+                    Serilog.Log.Error(error, $"[Importando {DescricaoEntidadePlural.ToLower()}]: Erro. Tentativa {tentativaAtual} de 5.");
                     // On the fifth consecutive failure a generic exception replaces the original
                     // one, and the outer catch logs it again and rethrows it.
                     if (tentativaAtual >= 5) {
@@ -109,12 +109,7 @@ public abstract class Api<EntidadeResumidaDataItem, EntidadeCompletaDataItem>
                 }
             }
 
-            var entidadesLista = entidades.ToList();
-            var mensagemSucesso = entidadesLista.Count == 1
-                ? $"{DescricaoEntidadeSingular} {(GeneroMasculino ? "encontrado" : "encontrada")}"
-                : $"{DescricaoEntidadePlural} {(GeneroMasculino ? "encontrados" : "encontradas")}";
-
-            return entidadesLista;
+            return entidades;
         }
         catch (Exception error) {
             Serilog.Log.Error(error, $"[Importando {DescricaoEntidadePlural.ToLower()}]: Erro");
@@ -161,7 +156,7 @@ public abstract class Api<EntidadeResumidaDataItem, EntidadeCompletaDataItem>
             }
             catch (Exception error) {
                 tentativas++;
-                Serilog.Log.Error(error, $"[Buscando {DescricaoEntidadeSingular.ToLower()} {id} na API, tentativa {tentativas} de {5}]: Erro");
+                Serilog.Log.Error(error, $"[Buscando {DescricaoEntidadeSingular.ToLower()} {id} na API, tentativa {tentativas} de 5]: Erro");
                 await Task.Delay(1000);
             }
         }

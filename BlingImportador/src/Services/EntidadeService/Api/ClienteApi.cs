@@ -70,8 +70,7 @@ public class ClienteApi : Api<ClienteResumidoItemResponse, ClienteCompletoItemRe
     public override string GetOneUrl(double id) {
         // Returns a path relative to the base address that Get passes, without _urlBase in front
         // of it. An integral id such as 12345 formats as 12345.
-        var url = $"contatos/{id}";
-        return url;
+        return $"contatos/{id}";
     }
 
     /// <summary>

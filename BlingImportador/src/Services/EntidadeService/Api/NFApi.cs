@@ -72,8 +72,7 @@ public class NFApi : Api<NFResumidoItemResponse, NFCompletoItemResponse> {
     public override string GetOneUrl(double id) {
         // Relative path that Get resolves against the base address it passes, with no _urlBase
         // prefix. An integral id like 12345 prints as 12345.
-        var url = $"nfe/{id}";
-        return url;
+        return $"nfe/{id}";
     }
 
     /// <summary>

@@ -74,8 +74,7 @@ public class PedidoApi : Api<PedidoResumidoItemResponse, PedidoCompletoItemRespo
     public override string GetOneUrl(double id) {
         // Returned without _urlBase, so it is resolved against the base address that Get supplies.
         // An integral id such as 12345 becomes pedidos/vendas/12345.
-        var url = $"pedidos/vendas/{id}";
-        return url;
+        return $"pedidos/vendas/{id}";
     }
 
     /// <summary>

@@ -70,8 +70,7 @@ public class ProdutoApi : Api<ProdutoResumidoItemResponse, ProdutoCompletoItemRe
     public override string GetOneUrl(double id) {
         // A path relative to the base address passed by Get, not prefixed with _urlBase. An
         // integral id like 12345 yields produtos/12345.
-        var url = $"produtos/{id}";
-        return url;
+        return $"produtos/{id}";
     }
 
     /// <summary>

@@ -69,8 +69,7 @@ public class VendedorApi : Api<VendedorResumidoItemResponse, VendedorCompletoIte
     public override string GetOneUrl(double id) {
         // Relative path that Get combines with the base address it passes, without _urlBase. An
         // integral id such as 12345 gives vendedores/12345.
-        var url = $"vendedores/{id}";
-        return url;
+        return $"vendedores/{id}";
     }
 
     /// <summary>

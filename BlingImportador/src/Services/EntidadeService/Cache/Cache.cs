@@ -41,20 +41,18 @@ public abstract class Cache<Entidade, ApiResponseItemCompleto>
             throw new ArgumentException("CNPJ da empresa não pode ser nulo ou vazio", nameof(CnpjEmpresa));
         }
 
-        var nomeDiretorio = GetCleanCnpj(CnpjEmpresa).ToString();
+        var nomeDiretorio = GetCleanCnpj(CnpjEmpresa);
 
         // The path is relative to Environment.CurrentDirectory, so the cache location follows the
         // working directory the program starts in.
-        var caminho = Path.Combine(Environment.CurrentDirectory, "cache", nomeDiretorio);
-        return caminho;
+        return Path.Combine(Environment.CurrentDirectory, "cache", nomeDiretorio);
     }
 
     /// <summary>
     /// Obtem o diretório onde o arquivo será armazenado
     /// </summary>
     protected string GetFilePath() {
-        var caminhoCompleto = Path.Combine(GetCachePath(), FileName);
-        return caminhoCompleto;
+        return Path.Combine(GetCachePath(), FileName);
     }
 
     /// <summary>

@@ -42,7 +42,7 @@ public class GrupoRepositoryOld
 
             if (!JsonValue.Parse(jsonString)["retorno"].ContainsKey("gruposprodutos")) yield break;
 
-            list = (JsonArray)((JsonValue)JsonValue.Parse(jsonString))["retorno"]["gruposprodutos"];
+            list = (JsonArray)JsonValue.Parse(jsonString)["retorno"]["gruposprodutos"];
 
             Log.Debug($"[Listar grupos de produtos]: {list.Count} grupos de produtos encontrados");
         }

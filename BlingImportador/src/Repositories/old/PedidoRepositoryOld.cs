@@ -107,10 +107,8 @@ public class PedidoRepositoryOld
     /// </summary>
     private string GetUrl(int page, int[] situacoesPedidos, DateTime dataInicial, DateTime dataFinal)
     {
-        var sPedidos = "";
-
         // situacao 9 sempre entra como padrão
-        sPedidos = "9" + (situacoesPedidos.Length == 0
+        var sPedidos = "9" + (situacoesPedidos.Length == 0
             ? ""
             : ","+ string.Join(",", situacoesPedidos));
 
@@ -131,11 +129,10 @@ public class PedidoRepositoryOld
             // BINARY SEARCH algorithm: https://www.geeksforgeeks.org/binary-search/
             int start = 0;
             int end = 10000;
-            // The division is done on integers before the conversion, so m is end minus half the
-            // span rounded down, the upper middle. The first probe is page 5000, and with start 4
-            // and end 5 the probe is 5. This ensures progress, because a hit sets start to m
-            // rather than m + 1.
-            int m = (int)Math.Ceiling(Convert.ToDouble(end - (end - start) / 2));
+            // The division is on integers, so m is end minus half the span rounded down, the upper
+            // middle. The first probe is page 5000, and with start 4 and end 5 the probe is 5. This
+            // ensures progress, because a hit sets start to m rather than m + 1.
+            int m = end - (end - start) / 2;
 
             var tentativas = 0;
 
@@ -162,7 +159,7 @@ public class PedidoRepositoryOld
                         start = m;
                     }
 
-                    m = (int)Math.Ceiling(Convert.ToDouble(end - (end - start) / 2));
+                    m = end - (end - start) / 2;
                 }
                 tentativas = (start, end) == limitesAnteriores ? tentativas + 1 : 0;
                 if (tentativas >= 5)

@@ -62,7 +62,7 @@ public class ProdutoRepositoryOld
                 if (response.StatusCode == HttpStatusCode.OK
                     && JsonValue.Parse(jsonString)["retorno"].ContainsKey("produtos"))
                 {
-                    var produtos = (JsonValue)JsonValue.Parse(jsonString)["retorno"]["produtos"];
+                    var produtos = JsonValue.Parse(jsonString)["retorno"]["produtos"];
 
                     // Only each product's code is kept.
                     foreach (var p in (JsonArray)produtos)

@@ -62,7 +62,7 @@ public abstract class Api<EntidadeResumidaDataItem, EntidadeCompletaDataItem>
         List<EntidadeResumidaDataItem> entidades = new();
         int pagina = 1;
         bool paginaComResultado = true;
-        using var http = ApiHelpers.GetHttpClient(ApiKey, "https://bling.com.br/Api/v3/");
+        using var http = ApiHelpers.GetHttpClient(ApiKey, Bling.Core.Config.Params.API_URL_BASE);
         try {
             Serilog.Log.Debug($"[Importando {DescricaoEntidadePlural.ToLower()}]: Iniciando...");
             // The count test never ends the loop by itself, because the fifth failure throws
